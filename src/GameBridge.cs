@@ -5,10 +5,12 @@
  * name. Relationship reads pass RelationDelta through OrderLimitRules.NormalizeRelationship, with
  * MaxRelationship as the scale.
  */
+using System;
 using HarmonyLib;
 using Il2CppScheduleOne.DevUtilities;
 using Il2CppScheduleOne.Economy;
 using Il2CppScheduleOne.Levelling;
+using Il2CppScheduleOne.Messaging;
 using Il2CppScheduleOne.NPCs;
 using Il2CppScheduleOne.NPCs.Relation;
 using Il2CppScheduleOne.Persistence;
@@ -16,6 +18,7 @@ using Il2CppScheduleOne.UI;
 using Il2CppScheduleOne.UI.Phone;
 using StreetTies.Core;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace StreetTies;
 
@@ -148,4 +151,45 @@ internal static class GameBridge
         }
     }
 
+    /// <summary>Raw supplier trust, 0 to 5; 0 when it cannot be read.</summary>
+    public static float RawTrust(Supplier supplier) => Read(() => supplier.RelationData.RelationDelta, 0f);
+
+    /// <summary>Raw trust the supplier wants before meeting; 0, which lifts no one, when unreadable.</summary>
+    public static float MeetupRequirement(Supplier supplier) => Read(() => supplier.MinRelationToMeet, 0f);
+
+    /// <summary>Sets raw trust through the supplier's RelationData; false when that fails.</summary>
+    public static bool SetTrust(Supplier supplier, float rawTrust)
+    {
+        return Read(() =>
+        {
+            supplier.RelationData.SetRelationship(rawTrust);
+            return true;
+        }, false);
+    }
+
+    public static string ContactName(MSGConversation conversation) => Read(() => conversation.ContactName, null);
+
+    public static int Quantity(PhoneShopInterface.Listing listing) => Read(() => listing.Quantity, 0);
+
+    public static int CartItemCount(PhoneShopInterface shop) => Read(() => shop.GetCartItemCount(), 0);
+
+    public static float CartCost(PhoneShopInterface shop) => Read(() => shop.GetOrderTotal(), 0f);
+
+    /// <summary>The cash order limit; 0, which confirms nothing that costs money, when unreadable.</summary>
+    public static float CashOrderLimit(PhoneShopInterface shop) => Read(() => shop.OrderLimit, 0f);
+
+    public static Text ItemLimitLabel(PhoneShopInterface shop) => Read(() => shop.ItemLimitLabel, null);
+
+    /// <summary>Runs one read and returns fallback when it throws.</summary>
+    private static T Read<T>(Func<T> read, T fallback)
+    {
+        try
+        {
+            return read();
+        }
+        catch
+        {
+            return fallback;
+        }
+    }
 }

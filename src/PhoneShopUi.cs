@@ -13,9 +13,113 @@ using Il2CppScheduleOne.Messaging;
 using Il2CppScheduleOne.Money;
 using Il2CppScheduleOne.NPCs;
 using Il2CppScheduleOne.UI.Phone;
+using StreetTies.Core;
 using UnityEngine;
 
 namespace StreetTies;
+
+/// <summary>
+/// The supplier order that the phone screen has open: its item limit takes the place of the
+/// game's 10 while the extension is on.
+/// </summary>
+internal static class PhoneShopRuntime
+{
+    private static Supplier _supplier;
+    private static int _limit;
+
+    /// <summary>The label's own colour, kept before the game first recolours it.</summary>
+    private static Color? _labelColor;
+
+    internal static bool Enabled =>
+        StreetTiesMod.IsEnabled && StreetTiesMod.Settings.ExtendPhoneShopUi.Value && _supplier != null;
+
+    internal static void SetActive(Supplier supplier, int limit)
+    {
+        _supplier = supplier;
+        _limit = limit;
+    }
+
+    internal static void ClearActive()
+    {
+        _supplier = null;
+        _limit = 0;
+    }
+
+    /// <summary>
+    /// Keeps the quantity within 0..limit. Within the game's own 10 it narrows change and lets the
+    /// game's method run; past 10 it sets the quantity itself and skips the game's method.
+    /// </summary>
+    internal static bool ClampChange(PhoneShopInterface shop, PhoneShopInterface.Listing listing, ref int change)
+    {
+        try
+        {
+            var quantity = GameBridge.Quantity(listing);
+            var target = Math.Clamp(quantity + change, 0, _limit);
+            if (target <= OrderLimitRules.VanillaLimit)
+            {
+                change = target - quantity;
+                return true;
+            }
+
+            listing.Quantity = target;
+            shop.CartChanged();
+            return false;
+        }
+        catch (Exception ex)
+        {
+            StreetTiesMod.WarnOnce("phone shop quantity", ex);
+            return true;
+        }
+    }
+
+    /// <summary>The game's check with the active limit in place of 10.</summary>
+    internal static void OnCanConfirm(PhoneShopInterface shop, ref bool result)
+    {
+        var items = GameBridge.CartItemCount(shop);
+        result = items >= 1 && items <= _limit && GameBridge.CartCost(shop) <= GameBridge.CashOrderLimit(shop);
+    }
+
+    internal static void CaptureLabelColor(PhoneShopInterface shop)
+    {
+        var label = GameBridge.ItemLimitLabel(shop);
+        if (_labelColor == null && label != null)
+        {
+            _labelColor = label.color;
+        }
+    }
+
+    /// <summary>Writes the item count against the active limit, red above it.</summary>
+    internal static void OnCartChanged(PhoneShopInterface shop)
+    {
+        var label = GameBridge.ItemLimitLabel(shop);
+        if (label == null)
+        {
+            return;
+        }
+
+        try
+        {
+            var items = GameBridge.CartItemCount(shop);
+            label.text = items + "/" + _limit;
+            label.color = items > _limit ? Color.red : _labelColor ?? label.color;
+        }
+        catch (Exception ex)
+        {
+            StreetTiesMod.WarnOnce("phone shop label", ex);
+        }
+    }
+
+    internal static void OnOpen(PhoneShopInterface shop)
+    {
+        OnCartChanged(shop);
+    }
+
+    internal static void OnClose()
+    {
+        ClearActive();
+        _labelColor = null;
+    }
+}
 
 /// <summary>
 /// Per-item ceiling, applied only while the phone shop extension is active.
