@@ -39,14 +39,10 @@ internal sealed class ModSettings
     public static ModSettings Create()
     {
         var settings = new ModSettings();
-        // Starting values passed through the out parameters of StackCurveConfig.TryRead. Whatever
-        // TryRead leaves in them becomes the default of BaseOrderLimit and OrderLimitPerLevel.
-        var baseLimit = 10;
-        var perLevel = 2;
 
-        // Only the log line depends on the return value. Both variables feed the entry defaults
-        // either way.
-        if (StackCurveConfig.TryRead(StackCurveConfig.FindDefaultPath(), out baseLimit, out perLevel))
+        // Whatever TryRead leaves in baseLimit and perLevel becomes the default of BaseOrderLimit
+        // and OrderLimitPerLevel. Only the log line depends on the return value.
+        if (StackCurveConfig.TryRead(StackCurveConfig.FindDefaultPath(), out var baseLimit, out var perLevel))
         {
             StreetTiesMod.Log(
                 "Using Hellish Stacks curve: base " + baseLimit
