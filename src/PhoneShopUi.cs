@@ -235,17 +235,9 @@ internal static class PhoneShopOpenPatch
                 if (StreetTiesMod.Settings.DebugLogging != null
                     && StreetTiesMod.Settings.DebugLogging.Value)
                 {
-                    // The contact name is read only for the log line. A failed read leaves an
-                    // empty string and the open continues.
-                    var contact = "";
-                    try
-                    {
-                        contact = _conversation != null ? _conversation.ContactName : "";
-                    }
-                    catch
-                    {
-                    }
-
+                    // The contact name is read only for the log line. A failed read leaves it
+                    // empty and the open continues.
+                    var contact = GameBridge.ContactName(_conversation);
                     StreetTiesMod.Log("Phone shop: no supplier matched conversation '" + contact + "'; using the vanilla item limit.");
                 }
 
